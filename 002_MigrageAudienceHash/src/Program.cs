@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Configuration;
 using MigrageAudienceHash;
 using MigrageAudienceHash.DB.mongo;
 using System;
@@ -11,6 +12,13 @@ class Program
 {
     static async Task Main(string[] args)
     {
+        IConfiguration configuration = new ConfigurationBuilder()
+            .SetBasePath(Environment.CurrentDirectory)
+            .AddJsonFile("appsettings.json", optional: true, reloadOnChange: true)
+            .Build();
+
+        config = configuration.Get<ConfigSettings>();
+
         // A missing or non-integer first argument gives timeline 0.
         int timeline = args.Length > 0 && int.TryParse(args[0], out var fromTimeline) ? fromTimeline : 0;
         // A missing or unparsable second argument means false, so the lookup path runs.
@@ -63,6 +71,8 @@ class Program
             }
         }
     }
+
+    public static ConfigSettings config;
 
     /// <summary>
     /// generate mongoObject from analyticViews

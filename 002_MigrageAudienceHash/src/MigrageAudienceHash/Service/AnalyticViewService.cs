@@ -16,7 +16,7 @@ namespace MigrageAudienceHash.Service
         /// </summary>
         public async Task<List<AnalyticView>> GetData(DateTime date, int pageIndex = 0, int pageSize = 100)
         {
-            using var db = new NpgsqlConnection("Host=timescale.example;Port=5432;Database=analytics;Username=migration;Password=<password>");
+            using var db = new NpgsqlConnection(Program.config.TimeScaleDbConnectionString);
             var start = new DateTime(date.Year, date.Month, date.Day);
             var end = start.AddDays(1);
             using var cmd = db.CreateCommand();
