@@ -10,9 +10,11 @@ namespace MigrageAudienceHash.DB.mongo
     public class AudienceObject
     {
         /// <summary>
-        /// Left unset, so the driver assigns a new ObjectId on insert.
+        /// Left unset, so the driver assigns a new ObjectId on insert; left out of a replacement
+        /// while unset, so a replace keeps the stored _id and an upsert gets a new one.
         /// </summary>
         [BsonId]
+        [BsonIgnoreIfDefault]
         public ObjectId _id { get; set; }
         public long placeId { get; set; }
         public long campaignId { get; set; }
