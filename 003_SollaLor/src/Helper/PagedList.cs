@@ -11,16 +11,16 @@ namespace SollaLor.Helper
         public int TotalItemCount { get; set; }
         public int PageNumber { get; set; }
         public int PageSize { get; set; }
-        public bool HasPreviousPage => PageNumber > 1;
-        public bool HasNextPage => PageNumber < PageCount;
+        public bool HasPreviousPage => PageNumber > 0;
+        public bool HasNextPage => PageNumber < PageCount - 1;
 
         public PagedList()
         {
         }
 
         /// <summary>
-        /// items is stored as given and enumerated once for counting. TotalItemCount is taken on
-        /// trust from the caller.
+        /// items is stored as given as the page's items. TotalItemCount is taken on trust from the
+        /// caller, and PageCount is worked out from it.
         /// </summary>
         public PagedList(IEnumerable<T> items, int pageNumber, int pageSize, int totalItemCount)
         {
@@ -33,7 +33,7 @@ namespace SollaLor.Helper
             TotalItemCount = totalItemCount;
             PageSize = pageSize;
             PageNumber = pageNumber;
-            PageCount = items.Count();
+            PageCount = TotalItemCount > 0 ? (int)Math.Ceiling((double)TotalItemCount / PageSize) : 0;
             Items = items;
         }
 
