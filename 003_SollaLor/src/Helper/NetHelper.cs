@@ -899,12 +899,13 @@ namespace SollaLor.Helper
         {
             var request = (FtpWebRequest)WebRequest.Create(uriFile);
             request.Credentials = networkCredential;
-            request.Method = WebRequestMethods.Ftp.GetFileSize;
+            request.Method = WebRequestMethods.Ftp.GetDateTimestamp;
 
             try
             {
-                // The server answers GetFileSize for a missing file with
-                // ActionNotTakenFileUnavailable.
+                // The server answers GetDateTimestamp for a missing file with
+                // ActionNotTakenFileUnavailable. GetFileSize is not asked: its SIZE goes out in ASCII
+                // mode, where some servers answer the same for a file that exists.
                 var response = (FtpWebResponse)request.GetResponse();
             }
             catch (WebException we)
