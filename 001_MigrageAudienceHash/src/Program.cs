@@ -45,9 +45,9 @@ internal class Program
             // lay data tu table view audiencies
             List<AnalyticView> analyticViews = await analyticViewService.GetData(date, pageIndex, pageSize);
 
-            // Paging stops at the first empty page; a page of rows that all fail to convert looks
-            // short but not empty, so it does not stop the loop.
-            while (analyticViews.Any())
+            // Paging stops at the first page that reads no rows; a page of rows that all fail to
+            // convert does not stop the loop.
+            while (analyticViewService.RowCount > 0)
             {
                 List<AudienceObject> audienceObjects = new List<AudienceObject>();
 

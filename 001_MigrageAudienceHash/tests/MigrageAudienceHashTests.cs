@@ -47,16 +47,30 @@ public class MigrageAudienceHashTests
         AddRow(40, 20, "old", "x");
         AddRow(2, 30, "empty", null);
 
-        var stored = Assert.Single(Run(database, "true"));
+        var documents = Run(database, "true");
+        Assert.Equal(2, documents.Count);
+        var stored = Assert.Single(documents, d => d.placeId == 10);
         Assert.Equal((10L, 11L, "home", 30), (stored.placeId, stored.campaignId, stored.pageCode, stored.timeline));
         Assert.Equal(new[] { "a", "b", "c" }, stored.audiencies);
         Assert.Equal(Common.GetHash("a|b|c"), stored.audienceHash);
+        var empty = Assert.Single(documents, d => d.placeId == 30);
+        Assert.Equal(("empty", 0), (empty.pageCode, empty.audienceHash));
+        Assert.Equal(new[] { "" }, empty.audiencies);
 
         Sql("UPDATE public.audience_view SET audiencies = 'd' WHERE place_id = 10");
-        var replaced = Assert.Single(Run(database, "true"));
+        var replaced = Assert.Single(Run(database, "true"), d => d.placeId == 10);
         Assert.Equal(stored._id, replaced._id);
         Assert.Equal(new[] { "d" }, replaced.audiencies);
         Assert.Equal(Common.GetHash("d"), replaced.audienceHash);
+    }
+
+    [Fact]
+    public void MigrateReadsOnPastAPageOfRowsThatFailToConvert()
+    {
+        Sql("TRUNCATE public.audience_view");
+        Sql("INSERT INTO public.audience_view SELECT now() - interval '3 days', NULL, NULL, 'bad', 'x' FROM generate_series(1, 1000)");
+        AddRow(1, 10, "home", "a");
+        Assert.Equal(10L, Assert.Single(Run("t001" + Guid.NewGuid().ToString("N"), "true")).placeId);
     }
 
     [Fact]

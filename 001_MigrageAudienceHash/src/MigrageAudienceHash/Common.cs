@@ -20,8 +20,9 @@ namespace MigrageAudienceHash
             for (int i = 0; i < macAddress.Length; i++)
             {
                 // Each character is weighted by its position, so "ab" and "ba" hash differently;
-                // the modulo keeps the result in 0..1023.
-                hash = (hash + (macAddress[i] * (i + 1) * prime)) % max;
+                // the modulo keeps the result in 0..1023, and the product is taken in long so long
+                // strings do not overflow.
+                hash = (int)((hash + ((long)macAddress[i] * (i + 1) * prime)) % max);
             }
             return hash;
         }

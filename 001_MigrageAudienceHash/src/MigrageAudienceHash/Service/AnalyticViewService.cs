@@ -10,12 +10,18 @@ namespace MigrageAudienceHash.Service
     public class AnalyticViewService
     {
         /// <summary>
+        /// Rows read by the last GetData call, counting those that failed to convert.
+        /// </summary>
+        public int RowCount { get; private set; }
+
+        /// <summary>
         /// lay audiencies tu timescale
         /// </summary>
         /// <returns></returns>
         public async Task<List<AnalyticView>> GetData(DateTime date, int pageIndex = 0, int pageSize = 100)
         {
             List<AnalyticView> datas = new List<AnalyticView>();
+            RowCount = 0;
 
             NpgsqlConnection npgsqlConnection = new NpgsqlConnection(Program.config.TimeScaleDbConnectionString);
             npgsqlConnection.Open();
@@ -25,6 +31,7 @@ namespace MigrageAudienceHash.Service
             string stringCommand = $"SELECT * FROM {Program.config.TimeScaleDbSchema} " +
                 "where \"time\" <= @toTime " +
                 "and \"time\" >= @fromTime " +
+                "order by \"time\", place_id, campaign_id, page_code, audiencies " +
                 "limit @pageSize offset @offset";
             NpgsqlCommand command = new NpgsqlCommand(stringCommand, npgsqlConnection);
             // Upper bound is midnight of the day after date, so all of date's day is included.
@@ -41,21 +48,22 @@ namespace MigrageAudienceHash.Service
             NpgsqlDataReader dataReader = await command.ExecuteReaderAsync();
             while (await dataReader.ReadAsync())
             {
-                // A row whose columns fail to convert, for example a null string column, is left
-                // out of the page without stopping the read.
+                RowCount++;
+                // A null string column is read as null. A row whose columns fail to convert, for
+                // example a null id, is logged and left out of the page without stopping the read.
                 try
                 {
                     datas.Add(new AnalyticView()
                     {
                         placeId = Convert.ToInt64(dataReader["place_id"]),
                         campaignId = Convert.ToInt64(dataReader["campaign_id"]),
-                        pageCode = (string)dataReader["page_code"],
-                        audiencies = (string)dataReader["audiencies"]
+                        pageCode = dataReader["page_code"] as string,
+                        audiencies = dataReader["audiencies"] as string
                     });
                 }
                 catch(Exception ex)
                 {
-
+                    Console.WriteLine($"Page {pageIndex}: a row was skipped: {ex.Message}");
                 }
             }
 
