@@ -39,10 +39,9 @@ class Program
             Console.WriteLine($"--> {analyticViews.Count} records");
             foreach (var analyticView in analyticViews)
             {
-                // This hash leaves out the audience, while GenerateAudienceObject hashes each
-                // audience when the list is non-null, so the lookup matches only documents built
-                // from a null list.
-                var audienceHash = Common.GetHash($"placeId={analyticView.placeId};campaignId={analyticView.campaignId};pageCode={analyticView.pageCode}");
+                // The lookup hash is the one GenerateAudienceObject gives the row's first object, so
+                // a second run finds what the first one stored.
+                var audienceHash = GenerateAudienceObject(analyticView, timeline).First().audienceHash;
                 if (!isMakeNewData)
                 {
                     //if quey find that no records - will create new record, if find record numbers = 1 == will update, else will return error and write into console...

@@ -48,41 +48,45 @@ public class MigrageAudienceHashTests
     }
 
     [Fact]
-    public void MigrateWithLookupInsertsOneDocumentPerAudienceOfTheDay()
+    public void MigrateWithLookupInsertsOneDocumentPerAudienceOfTheDayOnce()
     {
-        Assert.Contains("--> 2 records", Run("30", "false"));
+        using (var connection = new NpgsqlConnection(Postgres))
+        {
+            connection.Open();
+            new NpgsqlCommand("INSERT INTO public.audience_timebucket VALUES ('2022-09-07 12:00', 7, 8, 'none', NULL)", connection).ExecuteNonQuery();
+        }
+        Assert.Contains("--> 3 records", Run("30", "false"));
+        Run("30", "false");
 
         var stored = Collection.Find(_ => true).ToList();
-        Assert.Equal(new[] { Hash(1, "home", "a"), Hash(1, "home", "b"), Hash(3, "news", "c") }, stored.Select(d => d.audienceHash));
+        Assert.Equal(new[] { Hash(1, "home", "a"), Hash(1, "home", "b"), Hash(3, "news", "c"), Hash(7, "none") }, stored.Select(d => d.audienceHash));
         Assert.All(stored, d => Assert.Equal(30, d.timeline));
         Assert.Equal(new[] { "a", "b" }, stored[0].audiencies);
+        Assert.Null(stored[3].audiencies);
         Assert.DoesNotContain(stored, d => d.placeId == 5);
     }
 
     [Fact]
-    public void LookupReplacesOrUpsertsOnOneMatchAndSkipsSeveral()
+    public void LookupReplacesOnOneMatchOfTheTimelineAndSkipsSeveral()
     {
-        var replaced = new AudienceObject { placeId = 1, campaignId = 2, pageCode = "old", timeline = 7, audienceHash = Hash(1, "home", "a") };
-        Collection.InsertMany(new[]
-        {
-            new AudienceObject { audienceHash = Hash(1, "home"), timeline = 30 },
-            new AudienceObject { audienceHash = Hash(3, "news"), timeline = 30 },
-            replaced
-        });
+        var otherTimeline = new AudienceObject { pageCode = "other", timeline = 7, audienceHash = Hash(1, "home", "a") };
+        var replaced = new AudienceObject { pageCode = "old", timeline = 30, audienceHash = Hash(1, "home", "a") };
+        Collection.InsertMany(new[] { otherTimeline, replaced });
 
         Run("30", "false");
 
         var stored = Collection.Find(_ => true).ToList();
-        Assert.Equal(4, stored.Count);
+        Assert.Equal(3, stored.Count);
+        Assert.Equal("other", Assert.Single(stored, d => d._id == otherTimeline._id).pageCode);
         var replacement = Assert.Single(stored, d => d._id == replaced._id);
-        Assert.Equal(("home", 30), (replacement.pageCode, replacement.timeline));
+        Assert.Equal((1L, "home", 30), (replacement.placeId, replacement.pageCode, replacement.timeline));
         Assert.Single(stored, d => d.audienceHash == Hash(3, "news", "c") && d.timeline == 30);
 
         database += "several";
         Collection.InsertMany(new[]
         {
-            new AudienceObject { audienceHash = Hash(1, "home"), timeline = 30 },
-            new AudienceObject { audienceHash = Hash(1, "home"), timeline = 30 }
+            new AudienceObject { audienceHash = Hash(1, "home", "a"), timeline = 30 },
+            new AudienceObject { audienceHash = Hash(1, "home", "a"), timeline = 30 }
         });
 
         Assert.Contains("AnalyticView: 1 - 2 - home had errors....", Run("30", "false"));

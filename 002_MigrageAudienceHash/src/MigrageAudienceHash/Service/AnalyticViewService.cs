@@ -35,7 +35,7 @@ namespace MigrageAudienceHash.Service
             var queryResult = cmd.ExecuteReader();
             List<AnalyticView> commandData = new();
             // The first two columns must parse as long; a null or non-numeric value throws and
-            // ends the page.
+            // ends the page. A null audience list stays null.
             while (queryResult.Read())
             {
                 commandData.Add(new AnalyticView()
@@ -43,7 +43,7 @@ namespace MigrageAudienceHash.Service
                     placeId = long.Parse(queryResult[0].ToString()),
                     campaignId = long.Parse(queryResult[1].ToString()),
                     pageCode = queryResult[2].ToString(),
-                    audiencies = queryResult[3].ToString()
+                    audiencies = queryResult[3] as string
                 });
             }
             await queryResult.CloseAsync();

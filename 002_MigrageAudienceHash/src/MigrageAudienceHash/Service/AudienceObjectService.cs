@@ -27,9 +27,9 @@ namespace MigrageAudienceHash.Service
         public async Task UpdateOrInsertOneAsync(AudienceObject audienceObject)
         {
             using var db = new MongoContext();
-            // Replaces the first document with the same audienceHash, whatever its timeline, or
-            // inserts when none matches.
-            await db.AudienceObject.ReplaceOneAsync(c => c.audienceHash == audienceObject.audienceHash, audienceObject,
+            // Replaces the first document with the same audienceHash and timeline, or inserts when
+            // none matches.
+            await db.AudienceObject.ReplaceOneAsync(c => c.audienceHash == audienceObject.audienceHash && c.timeline == audienceObject.timeline, audienceObject,
                  new ReplaceOptions { IsUpsert = true });
         }
     }

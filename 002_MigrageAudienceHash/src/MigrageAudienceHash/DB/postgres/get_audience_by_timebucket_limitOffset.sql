@@ -17,6 +17,6 @@ AS $$
     SELECT t.place_id, t.campaign_id, t.page_code, t.audiencies
     FROM public.audience_timebucket t
     WHERE t."time" >= p_start AND t."time" < p_end
-    ORDER BY t."time", t.place_id, t.campaign_id, t.page_code
+    ORDER BY t."time", t.place_id, t.campaign_id, t.page_code, t.audiencies
     LIMIT p_page_size OFFSET p_page_index * p_page_size;
 $$;
