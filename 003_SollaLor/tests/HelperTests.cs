@@ -57,12 +57,14 @@ public class HelperTests
     {
         Assert.Equal("ab", html.RemoveAllTag("<p>a<br/>b</p>"));
         Assert.Equal("<div class='a'>xy</div>", html.RemoveTagOnly("<div class='a'>x<span id='s'>y</span></div>", new[] { "span" }));
+        Assert.Equal("<div class='a'>xy</div>", html.RemoveTagOnly("<div class='a'>x<span id='s'>y</span></div>", new[] { "span", "", null }));
         Assert.Equal("a\r\nb", html.RemoveCloseableTags("<p>a</p><p class='c'>b</p>", new[] { "p" }));
         Assert.Equal("a\r\nb\r\nc", html.RemoveSingleTags("a<br/>b<hr>c", new[] { "br", "hr" }));
         Assert.Equal("ae", html.RemoveTagAndContentInTags("a<div>b<DIV>c</div>d</div>e", new[] { "div" }));
         Assert.Equal("a<div>b</div>", html.RemoveTagAndContentInTags("a<div>b</div>", new string[0]));
         Assert.Equal("y", html.RemoveContentInNode("<script>x</script>y<script>ad()</script>", new[] { "<script" }, new[] { "</script>" }));
         Assert.Equal("<script>x</script>y", html.RemoveContentInNode("<script>x</script>y<script>ad()</script>", new[] { "<script" }, new[] { "</script>" }, "ad\\("));
+        Assert.Equal("a<p>after</p>", html.RemoveContentInNode("a<IMG src='x'><p>after</p>", new[] { "<img " }, new[] { ">" }));
     }
 
     [Fact]

@@ -82,6 +82,8 @@ public class NetHelperNetworkTests
             Assert.True(NetHelper.FtpDownload(ftp + "docs/a.bin", local + ".back", credential));
             Assert.Equal(new byte[] { 1, 2, 3, 250 }, File.ReadAllBytes(local + ".back"));
             Assert.False(NetHelper.FtpDownload(ftp + "docs/none.bin", local + ".none", credential));
+
+            Assert.False(NetHelper.FtpCheckIsExistedFile($"ftp://127.0.0.1:{FreePort()}/docs/a.bin", credential));
         }
         finally
         {

@@ -317,6 +317,9 @@ namespace SollaLor.Helper
 
             foreach (var tag in sTag)
             {
+                // Null and empty entries are skipped here as in the loop above.
+                if (tag == null || tag == "") continue;
+
                 var strBeginTag = "<" + tag.ToLower();
                 const string strEndTag = ">";
                 var strEndOfEndTag = "</" + tag.ToLower() + ">";
@@ -531,8 +534,8 @@ namespace SollaLor.Helper
                             endNodeIndex += sEndNode.Length;
                             var output = result.Substring(lastBeginNodeIndex, endNodeIndex - lastBeginNodeIndex);
 
-                            var tagBeginNumber = Regex.Matches(output, beginNode).Count;
-                            var tagEndNumber = Regex.Matches(output, endNode).Count;
+                            var tagBeginNumber = Regex.Matches(output, beginNode, RegexOptions.IgnoreCase).Count;
+                            var tagEndNumber = Regex.Matches(output, endNode, RegexOptions.IgnoreCase).Count;
 
                             if (tagBeginNumber == tagEndNumber)
                             {
@@ -797,11 +800,11 @@ namespace SollaLor.Helper
             var fileContents = System.IO.File.ReadAllBytes(fileInput);
             request.ContentLength = fileContents.Length;
 
-            var writer = request.GetRequestStream();
+            using var writer = request.GetRequestStream();
             writer.Write(fileContents, 0, fileContents.Length);
             writer.Close();
 
-            var response = (FtpWebResponse)request.GetResponse();
+            using var response = (FtpWebResponse)request.GetResponse();
             response.Close();
         }
 
@@ -814,11 +817,11 @@ namespace SollaLor.Helper
 
             try
             {
-                var response = (FtpWebResponse)request.GetResponse();
-                var stream = response.GetResponseStream();
+                using var response = (FtpWebResponse)request.GetResponse();
+                using var stream = response.GetResponseStream();
 
                 // FileMode.Create overwrites any existing local file.
-                var fileStream = new System.IO.FileStream(localFileOutput, System.IO.FileMode.Create);
+                using var fileStream = new System.IO.FileStream(localFileOutput, System.IO.FileMode.Create);
                 var byteBuffer = new byte[2048];
                 var bytesRead = stream.Read(byteBuffer, 0, 2048);
 
@@ -836,7 +839,7 @@ namespace SollaLor.Helper
             catch (WebException we)
             {
                 var response = (FtpWebResponse)we.Response;
-                if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                if (response == null || response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
                 {
                     return false;
                 }
@@ -905,19 +908,22 @@ namespace SollaLor.Helper
             {
                 // The server answers GetDateTimestamp for a missing file with
                 // ActionNotTakenFileUnavailable. GetFileSize is not asked: its SIZE goes out in ASCII
-                // mode, where some servers answer the same for a file that exists.
+                // mode, where some servers answer the same for a file that exists. Only an answer
+                // confirms the file; any failure returns false.
                 var response = (FtpWebResponse)request.GetResponse();
+                response.Close();
+                return true;
             }
             catch (WebException we)
             {
                 var response = (FtpWebResponse)we.Response;
-                if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                if (response == null || response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
                 {
                     return false;
                 }
             }
 
-            return true;
+            return false;
         }
 
         public static List<string> GetFilesFtp(string uri, NetworkCredential networkCredential)
@@ -929,8 +935,8 @@ namespace SollaLor.Helper
             request.Credentials = networkCredential;
             request.UseBinary = true;
             request.KeepAlive = true;
-            var response = (FtpWebResponse)request.GetResponse();
-            var streamReader = new System.IO.StreamReader(response.GetResponseStream());
+            using var response = (FtpWebResponse)request.GetResponse();
+            using var streamReader = new System.IO.StreamReader(response.GetResponseStream());
 
             var line = streamReader.ReadLine();
             // Reading stops at the first empty line as well as at the end of the stream.
