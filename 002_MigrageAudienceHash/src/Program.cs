@@ -41,7 +41,8 @@ class Program
             {
                 // The lookup hash is the one GenerateAudienceObject gives the row's first object, so
                 // a second run finds what the first one stored.
-                var audienceHash = GenerateAudienceObject(analyticView, timeline).First().audienceHash;
+                var audienceObjects = GenerateAudienceObject(analyticView, timeline);
+                var audienceHash = audienceObjects.First().audienceHash;
                 if (!isMakeNewData)
                 {
                     //if quey find that no records - will create new record, if find record numbers = 1 == will update, else will return error and write into console...
@@ -52,10 +53,10 @@ class Program
                     switch (finedRecords.Count())
                     {
                         case 0:
-                            await audienceObjectService.InsertManyAsync(GenerateAudienceObject(analyticView, timeline));
+                            await audienceObjectService.InsertManyAsync(audienceObjects);
                             break;
                         case 1:
-                            await audienceObjectService.UpdateOrInsertOneAsync(GenerateAudienceObject(analyticView, timeline).First());
+                            await audienceObjectService.UpdateOrInsertOneAsync(audienceObjects.First());
                             break;
                         default:
                             Console.WriteLine($"AnalyticView: {analyticView.placeId} - {analyticView.campaignId} - {analyticView.pageCode} had errors....");
@@ -65,7 +66,7 @@ class Program
                 else
                 {
                     // Inserts without any lookup, so running twice gives duplicates.
-                    await audienceObjectService.InsertManyAsync(GenerateAudienceObject(analyticView, timeline));
+                    await audienceObjectService.InsertManyAsync(audienceObjects);
                 }
             }
         }
