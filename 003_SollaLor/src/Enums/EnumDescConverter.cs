@@ -41,11 +41,10 @@ namespace SollaLor.Enums
             {
                 try
                 {
-                    string _value = name;
                     // Falls back to the member name itself when no DescriptionAttribute is
                     // present.
                     string _name = EnumDescConverter.GetEnumDescription(typeof(AuthenticationMethod), name);
-                    types.Add(new AuthenticationMethodClass(_name, _value));
+                    types.Add(new AuthenticationMethodClass(_name, name));
                 }
                 catch
                 {
