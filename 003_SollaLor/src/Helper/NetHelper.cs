@@ -313,7 +313,7 @@ namespace SollaLor.Helper
             var beginIndex = 0;
             var endIndex = 0;
             var strReplacer = "";
-            var reseverTag = "\r\n";
+            var reseverTag = Patterns.NEW_LINE;
 
             foreach (var tag in sTag)
             {
@@ -823,12 +823,12 @@ namespace SollaLor.Helper
                 // FileMode.Create overwrites any existing local file.
                 using var fileStream = new System.IO.FileStream(localFileOutput, System.IO.FileMode.Create);
                 var byteBuffer = new byte[2048];
-                var bytesRead = stream.Read(byteBuffer, 0, 2048);
+                var bytesRead = stream.Read(byteBuffer, 0, byteBuffer.Length);
 
                 while (bytesRead > 0)
                 {
                     fileStream.Write(byteBuffer, 0, bytesRead);
-                    bytesRead = stream.Read(byteBuffer, 0, 2048);
+                    bytesRead = stream.Read(byteBuffer, 0, byteBuffer.Length);
                 }
 
                 fileStream.Close();
