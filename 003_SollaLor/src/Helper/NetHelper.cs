@@ -836,13 +836,10 @@ namespace SollaLor.Helper
                 response.Close();
                 return true;
             }
-            catch (WebException we)
+            catch (WebException)
             {
-                var response = (FtpWebResponse)we.Response;
-                if (response == null || response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
-                {
-                    return false;
-                }
+                // A missing file (ActionNotTakenFileUnavailable), any other refusal and no answer
+                // at all end alike, in the false below.
             }
 
             return false;
@@ -914,13 +911,10 @@ namespace SollaLor.Helper
                 response.Close();
                 return true;
             }
-            catch (WebException we)
+            catch (WebException)
             {
-                var response = (FtpWebResponse)we.Response;
-                if (response == null || response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
-                {
-                    return false;
-                }
+                // A missing file (ActionNotTakenFileUnavailable), any other refusal and no answer
+                // at all end alike, in the false below.
             }
 
             return false;
